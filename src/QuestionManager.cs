@@ -1718,9 +1718,9 @@ namespace FlashAnzanKyogi {
                 // file and the method returns true.
                 if (thisque != null)
                 {
-                    // In AT_ONCE answer format every entry gets a date line; otherwise only the
-                    // entry written when Count is 1 does.
-                    if (s.AnswerFormat == QuestionSetting.ANSWER_FORMATS.AT_ONCE || QuestionManager.Instance.Count == 1)
+                    // In the Collect answer format (問題終了後に纏めて入力) every entry gets a date
+                    // line; otherwise only the entry written when Count is 1 does.
+                    if (s.AnswerFormat == QuestionSetting.AnswerFormats.Collect || QuestionManager.Instance.Count == 1)
                     {
                         lines.Add("出題日時：" + saveDateTime);
                     }
@@ -1752,12 +1752,21 @@ namespace FlashAnzanKyogi {
         }
 
         /// <summary>
-        /// ログをTextBoxに表示す
+        /// ログをRecInfo.txtに追記する
         /// </summary>
         /// <param name="logs">RecInfo.txtから呼んだやつ</param>
         public void WriteLog(List<string> logs)
         {
-
+            // Called from PreJIT's thread too, so a failed write is dropped, as in WriteHistory.
+            try
+            {
+                string fullDirPath = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + "/" + "FLASH_Competition";
+                System.IO.Directory.CreateDirectory(fullDirPath);
+                System.IO.File.AppendAllLines(fullDirPath + "/" + "RecInfo.txt", logs);
+            }
+            catch (Exception)
+            {
+            }
         }
         //繰り上げ有無とか数の重複関係なしにして制限なしに問題作成
         void free_Limit()

@@ -21,6 +21,7 @@ namespace FlashAnzanKyogi
         private void OnLoaded( object sender, RoutedEventArgs e)
         {
             this.label_notice.Visibility = Visibility.Visible;
+            this.PreJIT();
         }
 
         private void OnContentRendered( object sender, EventArgs e)
