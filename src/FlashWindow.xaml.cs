@@ -1,5 +1,6 @@
 using System;
 using System.Windows;
+using System.Windows.Input;
 using System.Windows.Threading;
 
 namespace FlashAnzanKyogi
@@ -48,7 +49,7 @@ namespace FlashAnzanKyogi
         /// <summary>
         /// Flashes a new question: Settings.Time is the time of the whole question, shared among
         /// its numbers. After the last one the question is recorded and the setup window comes
-        /// back.
+        /// back, or a set of QuestionInfo_record_Window goes on.
         /// </summary>
         public void start()
         {
@@ -82,11 +83,47 @@ namespace FlashAnzanKyogi
         }
 
         /// <summary>
-        /// A new window of the owner's type takes over, and the owner and this window close.
+        /// A set of QuestionInfo_record_Window goes on to its next row, at Enter or a click, or
+        /// by itself after two seconds with autostart 1. Otherwise a new window of the owner's
+        /// type takes over, and the owner and this window close.
         /// </summary>
         private void finishQuestion()
         {
+            QuestionManager qm = QuestionManager.Instance;
+            if (qm.Questiontype == 1 && qm.Questiontype_count < qm.Questiontype_num)
+            {
+                if (qm.autostart == 1)
+                {
+                    DispatcherTimer timer = new DispatcherTimer();
+                    timer.Interval = new TimeSpan(0, 0, 2);
+                    timer.Tick += (_sender, _e) =>
+                    {
+                        timer.Stop();
+                        nextQuestion();
+                    };
+                    timer.Start();
+                }
+                else
+                {
+                    KeyDown += (_sender, e) =>
+                    {
+                        if (e.Key == Key.Return) nextQuestion();
+                    };
+                    MouseDown += (_sender, _e) => nextQuestion();
+                }
+                return;
+            }
+            qm.Questiontype = 0;
+
             ((BaseWindow)Owner).showNext((Window)Activator.CreateInstance(Owner.GetType()));
+        }
+
+        private void nextQuestion()
+        {
+            QuestionInfo_record_Window owner = (QuestionInfo_record_Window)Owner;
+            QuestionManager.Instance.Questiontype_count++;
+            Close();
+            owner.start_question(QuestionManager.Instance.Questiontype_count);
         }
 
         /// <summary>

@@ -129,6 +129,11 @@ namespace FlashAnzanKyogi
         private void onLoaded(object sender, RoutedEventArgs e)
         {
             label_count.Text = (QuestionManager.Instance.Display_Count + 1).ToString();
+            // AnswerView reads CurrentQuestion, so 答え stays hidden until a question is asked.
+            if (QuestionManager.Instance.Count == 0)
+            {
+                button_answer.Visibility = Visibility.Hidden;
+            }
             combo_auto_start.SelectedIndex = 0;
             int paren = 0;
             for (int i = 1; i <= 30; i++)
@@ -603,95 +608,103 @@ namespace FlashAnzanKyogi
             Console.WriteLine(QuestionManager.Instance.Questiontype);
             QuestionManager.Instance.Questiontype = 1;
             QuestionManager.Instance.Questiontype_count = 1;
-            // Only the first row of mondai_setting_use starts the session. Its column 5 is "0" for
-            // a typed row, or the grade name set_level stored. The grade branches repeat
-            // set_level's table (e.g. 3級 is 2 digits, 6 terms, 5 seconds), so both must change
-            // together. Dan grades use lvlNum 21–30, while the grade box index for them is 11–20.
-            if (QuestionManager.Instance.mondai_setting_use[1,5] == "0")
+            // Row 1 starts the session; FlashWindow asks rows 2 to Questiontype_num in turn.
+            start_question(1);
+
+        }
+
+        /// <summary>
+        /// Asks row n of mondai_setting_use. Its column 5 is "0" for a typed row, or the grade
+        /// name set_level stored. The grade branches repeat set_level's table (e.g. 3級 is 2
+        /// digits, 6 terms, 5 seconds), so both must change together. Dan grades use lvlNum
+        /// 21–30, while the grade box index for them is 11–20.
+        /// </summary>
+        public void start_question(int n)
+        {
+            if (QuestionManager.Instance.mondai_setting_use[n,5] == "0")
             {
-                DoQuestion(0, "自由出題", ChgStrToDigit(QuestionManager.Instance.mondai_setting_use[1, 1]), Int32.Parse(QuestionManager.Instance.mondai_setting_use[1, 2]), Decimal.Parse(QuestionManager.Instance.mondai_setting_use[1, 3]), 1);
+                DoQuestion(0, "自由出題", ChgStrToDigit(QuestionManager.Instance.mondai_setting_use[n, 1]), Int32.Parse(QuestionManager.Instance.mondai_setting_use[n, 2]), Decimal.Parse(QuestionManager.Instance.mondai_setting_use[n, 3]), 1);
             }
-            else if (QuestionManager.Instance.mondai_setting_use[1, 5] == "10級")
+            else if (QuestionManager.Instance.mondai_setting_use[n, 5] == "10級")
             {
                 DoQuestion(10, "10級", QuestionSetting.DigitTypes._1, 4, 4, 1);
             }
-            else if (QuestionManager.Instance.mondai_setting_use[1, 5] == "9級")
+            else if (QuestionManager.Instance.mondai_setting_use[n, 5] == "9級")
             {
                 DoQuestion(9, "9級", QuestionSetting.DigitTypes._1, 5, 5, 1);
             }
-            else if (QuestionManager.Instance.mondai_setting_use[1, 5] == "8級")
+            else if (QuestionManager.Instance.mondai_setting_use[n, 5] == "8級")
             {
                 DoQuestion(8, "8級", QuestionSetting.DigitTypes._1, 6, 6, 1);
             }
-            else if (QuestionManager.Instance.mondai_setting_use[1, 5] == "7級")
+            else if (QuestionManager.Instance.mondai_setting_use[n, 5] == "7級")
             {
                 DoQuestion(7, "7級", QuestionSetting.DigitTypes._2, 3, 3, 1);
             }
-            else if (QuestionManager.Instance.mondai_setting_use[1, 5] == "6級")
+            else if (QuestionManager.Instance.mondai_setting_use[n, 5] == "6級")
             {
                 DoQuestion(6, "6級", QuestionSetting.DigitTypes._2, 3, 3, 1);
             }
-            else if (QuestionManager.Instance.mondai_setting_use[1, 5] == "5級")
+            else if (QuestionManager.Instance.mondai_setting_use[n, 5] == "5級")
             {
                 DoQuestion(5, "5級", QuestionSetting.DigitTypes._2, 4, 4, 1);
             }
-            else if (QuestionManager.Instance.mondai_setting_use[1, 5] == "4級")
+            else if (QuestionManager.Instance.mondai_setting_use[n, 5] == "4級")
             {
                 DoQuestion(4, "4級", QuestionSetting.DigitTypes._2, 5, 5, 1);
             }
-            else if (QuestionManager.Instance.mondai_setting_use[1, 5] == "3級")
+            else if (QuestionManager.Instance.mondai_setting_use[n, 5] == "3級")
             {
                 DoQuestion(3, "3級", QuestionSetting.DigitTypes._2, 6, (decimal)5, 1);
             }
-            else if (QuestionManager.Instance.mondai_setting_use[1, 5] == "2級")
+            else if (QuestionManager.Instance.mondai_setting_use[n, 5] == "2級")
             {
                 DoQuestion(2, "2級", QuestionSetting.DigitTypes._2, 8, (decimal)7, 1);
             }
-            else if (QuestionManager.Instance.mondai_setting_use[1, 5] == "1級")
+            else if (QuestionManager.Instance.mondai_setting_use[n, 5] == "1級")
             {
                 DoQuestion(1, "1級", QuestionSetting.DigitTypes._2, 10, (decimal)8, 1);
             }
-            else if (QuestionManager.Instance.mondai_setting_use[1, 5] == "初段")
+            else if (QuestionManager.Instance.mondai_setting_use[n, 5] == "初段")
             {
                 DoQuestion(21, "初段", QuestionSetting.DigitTypes._3, 4, 4, 1);
             }
-            else if (QuestionManager.Instance.mondai_setting_use[1, 5] == "弐段")
+            else if (QuestionManager.Instance.mondai_setting_use[n, 5] == "弐段")
             {
                 DoQuestion(22, "弐段", QuestionSetting.DigitTypes._3, 5, 4, 1);
             }
-            else if (QuestionManager.Instance.mondai_setting_use[1, 5] == "参段")
+            else if (QuestionManager.Instance.mondai_setting_use[n, 5] == "参段")
             {
                 DoQuestion(23, "参段", QuestionSetting.DigitTypes._3, 6, 4, 1);
             }
-            else if (QuestionManager.Instance.mondai_setting_use[1, 5] == "四段")
+            else if (QuestionManager.Instance.mondai_setting_use[n, 5] == "四段")
             {
                 DoQuestion(24, "四段", QuestionSetting.DigitTypes._3, 7, 4, 1);
             }
-            else if (QuestionManager.Instance.mondai_setting_use[1, 5] == "五段")
+            else if (QuestionManager.Instance.mondai_setting_use[n, 5] == "五段")
             {
                 DoQuestion(25, "五段", QuestionSetting.DigitTypes._3, 8, 4, 1);
             }
-            else if (QuestionManager.Instance.mondai_setting_use[1, 5] == "六段")
+            else if (QuestionManager.Instance.mondai_setting_use[n, 5] == "六段")
             {
                 DoQuestion(26, "六段", QuestionSetting.DigitTypes._3, 9, 4, 1);
             }
-            else if (QuestionManager.Instance.mondai_setting_use[1, 5] == "七段")
+            else if (QuestionManager.Instance.mondai_setting_use[n, 5] == "七段")
             {
                 DoQuestion(27, "七段", QuestionSetting.DigitTypes._3, 10, 4, 1);
             }
-            else if (QuestionManager.Instance.mondai_setting_use[1, 5] == "八段")
+            else if (QuestionManager.Instance.mondai_setting_use[n, 5] == "八段")
             {
                 DoQuestion(28, "八段", QuestionSetting.DigitTypes._3, 12, 4, 1);
             }
-            else if (QuestionManager.Instance.mondai_setting_use[1, 5] == "九段")
+            else if (QuestionManager.Instance.mondai_setting_use[n, 5] == "九段")
             {
                 DoQuestion(29, "九段", QuestionSetting.DigitTypes._3, 15, 4, 1);
             }
-            else if (QuestionManager.Instance.mondai_setting_use[1, 5] == "十段")
+            else if (QuestionManager.Instance.mondai_setting_use[n, 5] == "十段")
             {
                 DoQuestion(30, "十段", QuestionSetting.DigitTypes._3, 15, 3, 1);
             }
-
         }
 
         private void button_end_Click(object sender, RoutedEventArgs e)
