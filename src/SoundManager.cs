@@ -53,11 +53,11 @@ namespace FlashAnzanKyogi
 			}
 			if( use_xaudio2 ){
 				if( xaudio2 != null ){
-					xaudio2.Dispose();
-					// The mastering voice is disposed only when the engine exists; after
-					// Uninitialize, SetVolume and PlaySound must not be called without a new
+					// The mastering voice is disposed only when the engine exists, and before it;
+					// after Uninitialize, SetVolume and PlaySound must not be called without a new
 					// Initialize.
 					masteringVoice.Dispose();
+					xaudio2.Dispose();
 				}
 			}
         }
@@ -126,7 +126,15 @@ namespace FlashAnzanKyogi
             SharpDX.Multimedia.WaveFormat waveFormat = stream.Format;
 
             // A new source voice is made for each play, so overlapping cues can sound together.
+            // When its buffer has played, the voice and the buffer's stream are released off the
+            // engine's callback thread.
             SourceVoice sourceVoice = new SourceVoice(device, waveFormat, true);
+            sourceVoice.BufferEnd += (context) => System.Threading.Tasks.Task.Run(() =>
+            {
+                sourceVoice.DestroyVoice();
+                sourceVoice.Dispose();
+                buffer.Stream.Dispose();
+            });
             sourceVoice.SubmitSourceBuffer(buffer, stream.DecodedPacketsInfo);
             sourceVoice.Start();
         }

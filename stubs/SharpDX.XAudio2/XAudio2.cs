@@ -52,11 +52,17 @@ namespace SharpDX.XAudio2
         public BufferFlags Flags { get; set; }
     }
 
-    public class SourceVoice
+    public class SourceVoice : IDisposable
     {
         private readonly XAudio2 device;
         private readonly WaveFormat format;
         private byte[] data;
+        private WaveOutEvent player;
+
+        /// <summary>
+        /// Raised when the submitted bytes have played.
+        /// </summary>
+        public event Action<IntPtr> BufferEnd;
 
         public SourceVoice(XAudio2 device, Multimedia.WaveFormat sourceFormat, bool enableCallbackEvents)
         {
@@ -75,16 +81,30 @@ namespace SharpDX.XAudio2
         }
 
         /// <summary>
-        /// Plays the submitted bytes; the player disposes itself when they end.
+        /// Plays the submitted bytes and raises BufferEnd when they end.
         /// </summary>
         public void Start()
         {
             SampleChannel channel = new SampleChannel(new RawSourceWaveStream(new MemoryStream(data), format));
             channel.Volume = device.Volume;
-            WaveOutEvent player = new WaveOutEvent();
+            player = new WaveOutEvent();
             player.Init(new SampleToWaveProvider16(channel));
-            player.PlaybackStopped += (sender, e) => player.Dispose();
+            player.PlaybackStopped += (sender, e) => BufferEnd?.Invoke(IntPtr.Zero);
             player.Play();
+        }
+
+        /// <summary>
+        /// Stops the voice and releases its player.
+        /// </summary>
+        public void DestroyVoice()
+        {
+            player?.Dispose();
+            player = null;
+        }
+
+        public void Dispose()
+        {
+            data = null;
         }
     }
 }
