@@ -13,7 +13,7 @@ namespace FlashAnzanKyogi
     {
         /// <summary>
         /// The window made last. A new one is made for every question and every answer check, so
-        /// the answer count and the competition name live in static fields.
+        /// the answer count and the competition names live in static fields.
         /// </summary>
         public static FlashWindow Instance;
 
@@ -22,6 +22,7 @@ namespace FlashAnzanKyogi
         /// </summary>
         private static int diplay_answer_count;
         private static string competition_name;
+        private static string competition_name2;
 
         public FlashWindow()
         {
@@ -29,6 +30,7 @@ namespace FlashAnzanKyogi
             AdjustFullScreen(grid_wrapper);
             Instance = this;
             label_name.Content = competition_name;
+            label_name2.Content = competition_name2;
         }
 
         public int Getdiplay_answer_count()
@@ -44,6 +46,11 @@ namespace FlashAnzanKyogi
         public void SetCompetitionName(string name)
         {
             competition_name = name;
+        }
+
+        public void SetCompetitionName2(string name)
+        {
+            competition_name2 = name;
         }
 
         /// <summary>

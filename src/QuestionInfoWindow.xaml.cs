@@ -116,7 +116,7 @@ namespace FlashAnzanKyogi {
             }
 
             FlashWindow.Instance.SetCompetitionName(strName);
-            FlashWindow.Instance.SetCompetitionName(strName2);
+            FlashWindow.Instance.SetCompetitionName2(strName2);
 
             // A missing file or missing keys leave both labels empty.
             this.label_name.Content = strName;

@@ -314,7 +314,7 @@ namespace FlashAnzanKyogi
                 r.Close();
             }
             FlashWindow.Instance.SetCompetitionName(name);
-            FlashWindow.Instance.SetCompetitionName(name2);
+            FlashWindow.Instance.SetCompetitionName2(name2);
             label_name.Content = name;
             label_name2.Content = name2;
         }
