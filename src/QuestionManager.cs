@@ -73,7 +73,7 @@ namespace FlashAnzanKyogi {
         /// </summary>
         public void ResetAnswers() {
             _answers.Clear();
-            // -1 is the no-answer state tested by RemoveLastAnswer and read by CurrentAnswer.
+            // -1 is the no-answer state tested by AddAnswer and read by CurrentAnswer.
             _current_answer_index = -1;
         }
 
@@ -93,10 +93,11 @@ namespace FlashAnzanKyogi {
         /// 最後に入力された回答を消去するメソッド
         /// </summary>
         public void RemoveLastAnswer() {
-            // The guard tests the index, not the count.
-            if (_current_answer_index == -1) return;        // 回答がないため中断
+            // The index steps back only when it would pass the last answer, so it is -1 once no
+            // answer is left.
+            if (_answers.Count == 0) return;        // 回答がないため中断
             _answers.RemoveAt(_answers.Count - 1);     // 最後に入力された回答を削除
-            _current_answer_index--;                   // 回答のインデックスをひとつ戻す
+            if (_current_answer_index == _answers.Count) _current_answer_index--;                   // 回答のインデックスをひとつ戻す
         }
 
         /// <summary>
@@ -652,15 +653,15 @@ namespace FlashAnzanKyogi {
                 mondai_bangou++;
             }
 
-            // Unused rows and slots are zero, so they add nothing to the answer. Only positive
-            // rows go into Numbers. Subtracted rows count toward Answer but are not listed: rows
-            // 52 and -17 give Numbers [52] and Answer 35.
+            // Unused rows and slots are zero, so they add nothing to the answer and are not
+            // listed. Subtracted rows are listed negative: rows 52 and -17 give Numbers [52, -17]
+            // and Answer 35.
             Question question = new Question();
             for (int i = 1; i <= 15; i++)
             {
                 for (int j = 1; j <= 30; j++)
                 {
-                    if ((int)kako_mondai[i, j] > 0)
+                    if ((int)kako_mondai[i, j] != 0)
                     {
                         question.Numbers.Add((int)kako_mondai[i, j]);
                     }
@@ -853,7 +854,8 @@ namespace FlashAnzanKyogi {
         private void Bunrui_Count()
         {
             // Replays rows in order, so each digit is classified against the running total before
-            // its row.
+            // its row. A total below zero, which the zeroed units of levels 5 to 7 can bring, makes
+            // the question be made again.
             for (int i = 1; i <= 46; i++)
             {
                 kasan_bunrui_count[i] = 0;
@@ -897,6 +899,7 @@ namespace FlashAnzanKyogi {
                         totyu_kotae = totyu_kotae - sakusei_suuzi[kuti, i] * (int)Math.Pow(10, i - 1);
                     }
                 }
+                if (totyu_kotae < 0) { check3 = false; return; }
             }
 
         }
@@ -1367,7 +1370,8 @@ namespace FlashAnzanKyogi {
                     // Level 7 zeroes the units digit of two of rows 1 to 3. Level 6 zeroes one of
                     // rows 1 to 3, and Level 5 one of rows 1 to 4. Those digits were drawn from 1
                     // to 9, so these are the only zeros, and the recount and carry checks below
-                    // see the change.
+                    // see the change. The recount also makes the question again if a running
+                    // total now goes below zero.
                     if (Level == 7)
                     {
                         System.Random rd5 = new System.Random();
@@ -1503,9 +1507,11 @@ namespace FlashAnzanKyogi {
                     {
 
                         // Makes one or two replacements on the units place of a middle row.
-                        // Next(2, kutisu) gives 2 to kutisu - 1, so rows a - 1 and a + 1 exist.
-                        // The new digit must differ from the old one and its neighbours, the old
-                        // one must not be 0, and each replacement blocks its digit for the next.
+                        // Next(2, kutisu) gives 2 to kutisu - 1, or 2 when kutisu is 2, so rows
+                        // a - 1 and a + 1 exist. The new digit must differ from the old one and
+                        // its neighbours, the old one must not be 0, and each replacement blocks
+                        // its digit for the next. If all those units are 0, the question is made
+                        // again.
                         // These edits run after the category checks, so only the carry and row
                         // checks below see them.
                         int tansaku = rd3.Next(1, 3);
@@ -1514,6 +1520,7 @@ namespace FlashAnzanKyogi {
                             saisetei_check2 = 0;
                             int a = 0;
                             int b = 1;
+                            if (Enumerable.Range(2, kutisu - 2).DefaultIfEmpty(2).All(k => sakusei_suuzi[k, b] == 0)) { check3 = false; break; }
 
                             do
                             {
@@ -1547,6 +1554,8 @@ namespace FlashAnzanKyogi {
                             saisetei_check2 = 0;
                             int kuti = 0;
                             int gyo = 0;
+                            // As in Level 1, the units of the rows Next(2, kutisu) gives must not all be 0.
+                            if (Enumerable.Range(2, kutisu - 2).DefaultIfEmpty(2).All(k => sakusei_suuzi[k, 1] == 0)) { check3 = false; break; }
 
                             do
                             {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using FlashAnzanKyogi;
 using Xunit;
 
@@ -40,7 +41,7 @@ namespace FlashAnzan_Competition.Tests
         void Set(int level, int digits, int terms, decimal time = 4)
         {
             qm.Level = level;
-            qm.Calculation_Type = true;
+            qm.Calculation_Type = !(13 <= level && level <= 20);
             qm.kuriagari = 7 <= level && level <= 20 ? 0 : 5 <= level && level <= 6 ? 2 : 1;
             qm.kutisu = terms;
             for (int i = 1; i <= 30; i++) qm.ketasu[i] = digits;
@@ -69,7 +70,7 @@ namespace FlashAnzan_Competition.Tests
             qm.MakeCurrentQuestion();
             Question q = qm.CurrentQuestion;
             Assert.Equal(terms, q.Numbers.Count);
-            Assert.All(q.Numbers, n => Assert.Equal(digits, n.ToString().Length));
+            Assert.All(q.Numbers, n => Assert.Equal(digits, Math.Abs(n).ToString().Length));
             Assert.Equal(q.Numbers.Sum(), q.Answer);
             return q;
         }
@@ -79,9 +80,19 @@ namespace FlashAnzan_Competition.Tests
         [InlineData(6, 2, 3)]   // 6級: kuriagari 2, one units digit zeroed
         [InlineData(1, 2, 10)]  // 1級: one or two digits replaced
         [InlineData(30, 3, 15)] // 十段
+        [InlineData(13, 2, 5)]  // subtraction levels
         public void GradeQuestion_HasItsTermsOfItsDigits_AndTheirSum(int level, int digits, int terms)
         {
             Make(level, digits, terms);
+        }
+
+        [Theory]
+        [InlineData(1, 2, 3)]  // only row 2 can take the replaced digit
+        [InlineData(21, 3, 3)]
+        public void DigitReplacement_WithOneMiddleRow_IsMade(int level, int digits, int terms)
+        {
+            Assert.True(Task.Run(() => { for (int i = 0; i < 30; i++) Make(level, digits, terms); })
+                .Wait(TimeSpan.FromSeconds(30)));
         }
 
         [Fact]
@@ -108,6 +119,21 @@ namespace FlashAnzan_Competition.Tests
             Assert.Equal(0, qm.Count);
             Assert.Empty(qm.Answers);
             Assert.Equal(3, qm.Display_Count);
+        }
+
+        [Fact]
+        public void RemoveLastAnswer_RemovesOneAnswerEachTime()
+        {
+            qm.AddAnswer(1);
+            qm.AddAnswer(2);
+            qm.AddAnswer(3);
+            qm.RemoveLastAnswer();
+            qm.RemoveLastAnswer();
+            Assert.Equal(new[] { 1 }, qm.Answers);
+            Assert.Equal(1, qm.CurrentAnswer);
+            qm.RemoveLastAnswer();
+            qm.RemoveLastAnswer();
+            Assert.Empty(qm.Answers);
         }
 
         [Fact]
@@ -220,6 +246,21 @@ namespace FlashAnzan_Competition.Tests
         {
             Question q = Make(level, 2, terms);
             Assert.Equal(zeroed, q.Numbers.Count(n => n % 10 == 0));
+        }
+
+        [Theory]
+        [InlineData(7, 3)]
+        [InlineData(5, 4)]
+        public void LowGrades_WithSubtraction_NeverGoBelowZero(int level, int terms)
+        {
+            for (int i = 0; i < 200; i++)
+            {
+                Set(level, 2, terms);
+                qm.Calculation_Type = false;
+                qm.MakeCurrentQuestion();
+                int total = 0;
+                Assert.All(qm.CurrentQuestion.Numbers, n => Assert.True((total += n) >= 0));
+            }
         }
     }
 }
