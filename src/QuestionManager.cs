@@ -1781,7 +1781,7 @@ namespace FlashAnzanKyogi {
         void free_Limit()
         {
             // Level 0 uses the same digit pool and neighbour rules as Not_Limit, without
-            // categories, carries or a running total.
+            // categories, carries, subtraction or a running total.
             bool suuzi_update_check = true;
 
             do
@@ -1795,6 +1795,7 @@ namespace FlashAnzanKyogi {
 
                 for (int kuti = 1; kuti <= kutisu; kuti++)
                 {
+                    genzan[kuti] = false;  //-のマイナスフラグ
                     bool saisetei = true;
 
                     do

@@ -96,9 +96,10 @@ namespace FlashAnzan_Competition.Tests
         }
 
         [Fact]
-        public void FreeQuestion_HasItsTermsOfItsDigits_AndTheirSum()
+        public void FreeQuestion_HasItsTermsOfItsDigits_AndTheirSum_AllAdded()
         {
-            Make(0, 4, 12);
+            Make(13, 4, 12);
+            Assert.All(Make(0, 4, 12).Numbers, n => Assert.True(n > 0));
         }
 
         [Fact]
