@@ -1810,10 +1810,19 @@ namespace FlashAnzanKyogi {
 
                         for (int ketaN3 = ketasu[kuti]; ketaN3 >= 1; ketaN3--)//上の桁から
                         {
+                            // As in Not_Limit, a digit gets 50 draws, since the digits left in the
+                            // pool may all clash with a neighbour. After that the row is retried.
+                            int asaka = 0;//無限ループを防止の為のやつ
                             bool suuauto = true;
                             do
                             {
                                 suuauto = true;
+                                asaka++;
+                                if (asaka > 50)
+                                {
+                                    suuauto = false; saisetei = false;
+                                    break;
+                                }
                                 do
                                 {
                                     suuzi_update_check = true;

@@ -89,7 +89,8 @@ namespace FlashAnzan_Competition.Tests
         [Theory]
         [InlineData(1, 2, 3)]  // only row 2 can take the replaced digit
         [InlineData(21, 3, 3)]
-        public void DigitReplacement_WithOneMiddleRow_IsMade(int level, int digits, int terms)
+        [InlineData(0, 3, 3)]  // free: the digits left to draw can all clash
+        public void ThreeRowQuestion_IsMade(int level, int digits, int terms)
         {
             Assert.True(Task.Run(() => { for (int i = 0; i < 30; i++) Make(level, digits, terms); })
                 .Wait(TimeSpan.FromSeconds(30)));
