@@ -904,6 +904,13 @@ namespace FlashAnzanKyogi {
 
         }
 
+        // True when the units of every row that Next(2, kutisu) can give, 2 to kutisu - 1 or 2
+        // alone, are 0, so the Level 1 and Level > 20 replacements have no digit to change.
+        bool Middle_Units_All_Zero()
+        {
+            return Enumerable.Range(2, kutisu - 2).DefaultIfEmpty(2).All(k => sakusei_suuzi[k, 1] == 0);
+        }
+
         //加算の分類に当てはまるかどうかを判定する
         bool hantei(int kuti, int gyo, int suuzi)
         {
@@ -1520,7 +1527,7 @@ namespace FlashAnzanKyogi {
                             saisetei_check2 = 0;
                             int a = 0;
                             int b = 1;
-                            if (Enumerable.Range(2, kutisu - 2).DefaultIfEmpty(2).All(k => sakusei_suuzi[k, b] == 0)) { check3 = false; break; }
+                            if (Middle_Units_All_Zero()) { check3 = false; break; }
 
                             do
                             {
@@ -1554,8 +1561,7 @@ namespace FlashAnzanKyogi {
                             saisetei_check2 = 0;
                             int kuti = 0;
                             int gyo = 0;
-                            // As in Level 1, the units of the rows Next(2, kutisu) gives must not all be 0.
-                            if (Enumerable.Range(2, kutisu - 2).DefaultIfEmpty(2).All(k => sakusei_suuzi[k, 1] == 0)) { check3 = false; break; }
+                            if (Middle_Units_All_Zero()) { check3 = false; break; }
 
                             do
                             {
