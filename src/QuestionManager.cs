@@ -904,11 +904,11 @@ namespace FlashAnzanKyogi {
 
         }
 
-        // True when the units of every row that Next(2, kutisu) can give, 2 to kutisu - 1 or 2
-        // alone, are 0, so the Level 1 and Level > 20 replacements have no digit to change.
-        bool Middle_Units_All_Zero()
+        // True when places 1 to places of every row that Next(2, kutisu) can give, 2 to
+        // kutisu - 1 or 2 alone, are 0, so a replacement, which skips a 0, has no digit to change.
+        bool Middle_Places_All_Zero(int places)
         {
-            return Enumerable.Range(2, kutisu - 2).DefaultIfEmpty(2).All(k => sakusei_suuzi[k, 1] == 0);
+            return Enumerable.Range(2, kutisu - 2).DefaultIfEmpty(2).All(k => Enumerable.Range(1, places).All(g => sakusei_suuzi[k, g] == 0));
         }
 
         //加算の分類に当てはまるかどうかを判定する
@@ -1527,7 +1527,7 @@ namespace FlashAnzanKyogi {
                             saisetei_check2 = 0;
                             int a = 0;
                             int b = 1;
-                            if (Middle_Units_All_Zero()) { check3 = false; break; }
+                            if (Middle_Places_All_Zero(1)) { check3 = false; break; }
 
                             do
                             {
@@ -1561,7 +1561,7 @@ namespace FlashAnzanKyogi {
                             saisetei_check2 = 0;
                             int kuti = 0;
                             int gyo = 0;
-                            if (Middle_Units_All_Zero()) { check3 = false; break; }
+                            if (Middle_Places_All_Zero(1)) { check3 = false; break; }
 
                             do
                             {
@@ -1940,7 +1940,8 @@ namespace FlashAnzanKyogi {
                     }
                     // With more than 2 places in row 1 and more than 2 rows, one or two units or
                     // tens digits are replaced, since Next(1, 3) gives 1 or 2. The new digit must
-                    // also differ from the row's hundreds digit.
+                    // also differ from the row's hundreds digit. A replacement may leave both 0, and
+                    // if every middle row has them so, the question is made again.
                     if (ketasu[1] > 2 && kutisu > 2)
                     {
                         int tansaku = rd3.Next(1, 3);
@@ -1949,6 +1950,7 @@ namespace FlashAnzanKyogi {
                             saisetei_check2 = 0;
                             int kuti = 0;
                             int gyo = 0;
+                            if (Middle_Places_All_Zero(2)) { check3 = false; break; }
 
                             do
                             {

@@ -92,7 +92,7 @@ namespace FlashAnzan_Competition.Tests
         [InlineData(0, 3, 3)]  // free: the digits left to draw can all clash
         public void ThreeRowQuestion_IsMade(int level, int digits, int terms)
         {
-            Assert.True(Task.Run(() => { for (int i = 0; i < 30; i++) Make(level, digits, terms); })
+            Assert.True(Task.Run(() => { for (int i = 0; i < 300; i++) Make(level, digits, terms); })
                 .Wait(TimeSpan.FromSeconds(30)));
         }
 
