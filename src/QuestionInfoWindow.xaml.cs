@@ -4,7 +4,6 @@ using System.Windows.Input;
 using System;
 using System.Text.RegularExpressions;
 using System.IO;
-using System.Reflection;
 
 namespace FlashAnzanKyogi {
     /// <summary>
@@ -74,8 +73,6 @@ namespace FlashAnzanKyogi {
             }
 
             //設定値の取得
-            var file = new FileInfo(Assembly.GetEntryAssembly().Location);
-
             // Personal resolves to the user's Documents folder. The folder is created on first
             // run, so later writes to it have a place to go.
             var strDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\" + "フラッシュ暗算ソフト";
@@ -480,7 +477,7 @@ namespace FlashAnzanKyogi {
             }
 
             //親ウィンドウとして設定
-            window.Owner = (Window)this;
+            window.Owner = this;
             window.Show();
 
             //スタートボタンを押したら出題

@@ -7,7 +7,6 @@ using System.IO;
 using System.Text;
 using System.Collections.Generic;
 using System.Windows.Threading;
-using System.Reflection;
 using NAudio.Wave;
 using System.Management;
 using System.Runtime.InteropServices;
@@ -47,7 +46,6 @@ namespace FlashAnzanKyogi
             AdjustFullScreen(grid_wrapper);
 
 
-            FileInfo fileInfo = new FileInfo(Assembly.GetEntryAssembly().Location);
             if (!Directory.Exists(dirPath))
             {
                 Directory.CreateDirectory(dirPath);
@@ -84,15 +82,15 @@ namespace FlashAnzanKyogi
                         string[] values2 = lineStr.Split(',');
                         if (values2[0] != null && values2[1] != null && values2[2] != null)
                         {
-                            QuestionManager.Instance.mondai_setting[i, j, 1] = values2[0].ToString();
-                            QuestionManager.Instance.mondai_setting[i, j, 2] = values2[1].ToString();
-                            QuestionManager.Instance.mondai_setting[i, j, 3] = values2[2].ToString();
+                            QuestionManager.Instance.mondai_setting[i, j, 1] = values2[0];
+                            QuestionManager.Instance.mondai_setting[i, j, 2] = values2[1];
+                            QuestionManager.Instance.mondai_setting[i, j, 3] = values2[2];
                             // Column 4 ends up holding the grade index, "" for a text row, or null
                             // for a line with only three fields. Neither non-number switches the
                             // row to grade mode.
                             if (values2.Length > 3)
                             {
-                                QuestionManager.Instance.mondai_setting[i, j, 4] = values2[3].ToString();
+                                QuestionManager.Instance.mondai_setting[i, j, 4] = values2[3];
                             }
                             else
                             {
@@ -272,12 +270,6 @@ namespace FlashAnzanKyogi
                 FlashWindow.Instance.Setdiplay_answer_count(0);
                 label_count.Text = (QuestionManager.Instance.Display_Count + 1).ToString();
             }
-            var settings = QuestionManager.Instance.Settings;
-            if (settings != null)
-            {
-                var b = settings.DigitType.ToString();
-            }
-            FileInfo fileInfo = new FileInfo(Assembly.GetEntryAssembly().Location);
             string filePath = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\フラッシュ暗算ソフト";
             if (!Directory.Exists(filePath))
             {
@@ -454,8 +446,6 @@ namespace FlashAnzanKyogi
                             q++;
                             QuestionManager.Instance.mondai_setting[(temp_data + 1), q, 1] = "";
                             QuestionManager.Instance.mondai_setting[(temp_data + 1), q, 2] = "";
-                            double d = Double.Parse(text3.Text);
-                            s = d.ToString("F2");
                             QuestionManager.Instance.mondai_setting[(temp_data + 1), q, 3] = "";
                             QuestionManager.Instance.mondai_setting[(temp_data + 1), q, 4] = c.SelectedIndex.ToString();
                         }
@@ -541,11 +531,6 @@ namespace FlashAnzanKyogi
                 {
                     if (!b3) { set_mes += i.ToString() + "問目 秒数：有効な数字を入力してください\n"; }
                     else if (Double.Parse(text3.Text) < 1 || 30 < Double.Parse(text3.Text)) { set_mes += i.ToString() + "問目 秒数：1秒から３０秒までで入力してください\n"; }
-                    if (b3)
-                    {
-                        double d = Double.Parse(text3.Text);
-                        string s = d.ToString("F2");
-                    }
                 }
 
 
@@ -655,15 +640,15 @@ namespace FlashAnzanKyogi
             }
             else if (QuestionManager.Instance.mondai_setting_use[n, 5] == "3級")
             {
-                DoQuestion(3, "3級", QuestionSetting.DigitTypes._2, 6, (decimal)5, 1);
+                DoQuestion(3, "3級", QuestionSetting.DigitTypes._2, 6, 5, 1);
             }
             else if (QuestionManager.Instance.mondai_setting_use[n, 5] == "2級")
             {
-                DoQuestion(2, "2級", QuestionSetting.DigitTypes._2, 8, (decimal)7, 1);
+                DoQuestion(2, "2級", QuestionSetting.DigitTypes._2, 8, 7, 1);
             }
             else if (QuestionManager.Instance.mondai_setting_use[n, 5] == "1級")
             {
-                DoQuestion(1, "1級", QuestionSetting.DigitTypes._2, 10, (decimal)8, 1);
+                DoQuestion(1, "1級", QuestionSetting.DigitTypes._2, 10, 8, 1);
             }
             else if (QuestionManager.Instance.mondai_setting_use[n, 5] == "初段")
             {
@@ -736,7 +721,7 @@ namespace FlashAnzanKyogi
             }
             if (FlashWindow.Instance == null)
             {
-                FlashWindow w = new FlashWindow();
+                new FlashWindow();
             }
 
             var win = new StartupWindow();

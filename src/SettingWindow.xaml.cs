@@ -3,7 +3,6 @@ using System;
 using System.Linq;
 
 using System.IO;              //ファイル読込み用
-using System.Reflection;      //アセンブリ情報
 using System.Text.RegularExpressions; //文字読込…正規表現
 
 using System.Windows;
@@ -59,7 +58,6 @@ namespace FlashAnzanKyogi
             // Display_Count is the number of questions already shown, so the label shows the
             // number of the next one: after 3 questions it reads 4.
             label_count.Text = (QuestionManager.Instance.Display_Count + 1).ToString();
-            FileInfo apli_path = new FileInfo(Assembly.GetEntryAssembly().Location);
 
             String path = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\" + "フラッシュ暗算ソフト";
             if (!Directory.Exists(path))

@@ -95,7 +95,6 @@ namespace FlashAnzanKyogi
             Thread thread = new Thread( () =>
             {
                 this.WriteLog("PreJIT(): Thread Begin");
-                var start = DateTime.Now;
 
                 const BindingFlags bf = BindingFlags.DeclaredOnly
                                         | BindingFlags.NonPublic
@@ -114,9 +113,6 @@ namespace FlashAnzanKyogi
                         RuntimeHelpers.PrepareMethod( method.MethodHandle );
                     }
                 }
-
-                var end = DateTime.Now;
-                var ms2 = (end - start).TotalMilliseconds;
 
                 this.WriteLog("PreJIT(): Thread End");
             } ) {
