@@ -700,7 +700,7 @@ namespace FlashAnzanKyogi {
         public int Questiontype, Questiontype_num, autostart, Questiontype_count;
         int kuriagari_count, totyu_kotae, mainasu_count, kotae;
 
-        bool check3;
+        bool mondai_ok;
 
         //入力された問題設定を文字型配列で保持する
         public string[,,] mondai_setting = new string[11, 31, 5];
@@ -812,18 +812,18 @@ namespace FlashAnzanKyogi {
             // paired with the total's digit at the same place. It is accepted when its category
             // has either flag set.
             bunrui_num = genzan_bunrui[totyu_kotae_bunkai[gyo], suuzi];//問題設定を判別して、当てはまったパターンでのみ問題作成。
-            bool kasan_bunrui;
+            bool bunrui_ok;
             if (genzan_bunrui_must[bunrui_num])//分類内にあるかどうか
             {
-                kasan_bunrui = true;
+                bunrui_ok = true;
             }
             else if (genzan_bunrui_Whichever[bunrui_num])
             {
-                kasan_bunrui = true;
+                bunrui_ok = true;
             }
-            else{ kasan_bunrui = false; }
+            else{ bunrui_ok = false; }
 
-            return kasan_bunrui;
+            return bunrui_ok;
         }
         int[,] sakusei_suuzi = new int[31, 21];//生成した数字を入れる
         int[] mondai = new int[31];//生成した数字とその-の情報を入れる
@@ -835,17 +835,16 @@ namespace FlashAnzanKyogi {
 
         private void must_check()
         {
-            // The loop variable walks category indexes 1 to 46, not rows. This only clears check3,
-            // so the caller sets it true first.
-            for (int kuti = 1; kuti <= 46; kuti++)
+            // This only clears mondai_ok, so the caller sets it true first.
+            for (int bunrui = 1; bunrui <= 46; bunrui++)
             {
-                if (kasan_bunrui_must[kuti] && kasan_bunrui_count[kuti] == 0)
+                if (kasan_bunrui_must[bunrui] && kasan_bunrui_count[bunrui] == 0)
                 {
-                    check3 = false;
+                    mondai_ok = false;
                 }
-                if (genzan_bunrui_must[kuti] && genzan_bunrui_count[kuti] == 0)
+                if (genzan_bunrui_must[bunrui] && genzan_bunrui_count[bunrui] == 0)
                 {
-                    check3 = false;
+                    mondai_ok = false;
                 }
             }
         }
@@ -899,7 +898,7 @@ namespace FlashAnzanKyogi {
                         totyu_kotae = totyu_kotae - sakusei_suuzi[kuti, i] * (int)Math.Pow(10, i - 1);
                     }
                 }
-                if (totyu_kotae < 0) { check3 = false; return; }
+                if (totyu_kotae < 0) { mondai_ok = false; return; }
             }
 
         }
@@ -916,19 +915,19 @@ namespace FlashAnzanKyogi {
         {
             int bunrui_num = 0;
             // Same rule as mainasuhantei, using the addition table.
-            bunrui_num = this.kasan_bunrui[totyu_kotae_bunkai[gyo], suuzi];//問題設定を判別して、当てはまったパターンでのみ問題作成。
-            bool kasan_bunrui;
+            bunrui_num = kasan_bunrui[totyu_kotae_bunkai[gyo], suuzi];//問題設定を判別して、当てはまったパターンでのみ問題作成。
+            bool bunrui_ok;
             if (kasan_bunrui_must[bunrui_num])//分類内にあるかどうか
             {
-                kasan_bunrui = true;
+                bunrui_ok = true;
             }
             else if (kasan_bunrui_Whichever[bunrui_num])
             {
-                kasan_bunrui = true;
+                bunrui_ok = true;
             }
-            else{ kasan_bunrui = false; }
+            else{ bunrui_ok = false; }
 
-            return kasan_bunrui;
+            return bunrui_ok;
         }
 
 
@@ -1206,12 +1205,12 @@ namespace FlashAnzanKyogi {
             {
                 Settei_Reset();
 
-                check3 = true;
+                mondai_ok = true;
 
-                // saisetei_check1 counts abandoned row attempts across the whole question. At 30
+                // saisetei_count counts abandoned row attempts across the whole question. At 30
                 // the question restarts.
-                int saisetei_check1 = 0;
-                int saisetei_check2 = 0;
+                int saisetei_count = 0;
+                int kouho_suuzi = 0;
                 System.Random rd3 = new System.Random();  //乱数用
 
                 for (int kuti = 1; kuti <= kutisu; kuti++)
@@ -1228,8 +1227,8 @@ namespace FlashAnzanKyogi {
                         {
                             // Row 1 is always added. Later rows are subtracted with even chance
                             // unless Calculation_Type is set.
-                            saisetei_check2 = rd3.Next(0, 2);
-                            if (saisetei_check2 == 0)
+                            kouho_suuzi = rd3.Next(0, 2);
+                            if (kouho_suuzi == 0)
                             {
                                 genzan[kuti] = true;
                             }
@@ -1253,20 +1252,20 @@ namespace FlashAnzanKyogi {
                         }
 
                         //上の桁から順に数字を入れる
-                        for(int ketaN3 = ketasu[kuti]; ketaN3 >= 1; --ketaN3)
+                        for(int keta = ketasu[kuti]; keta >= 1; --keta)
                         {
                             // A digit gets 50 draws. After that the row is retried once its
                             // remaining places are filled.
-                            int asaka = 0;//無限ループを防止の為のやつ
+                            int draw_count = 0;//無限ループを防止の為のやつ
                             bool suuauto = true;
                             do
                             {
                                 suuauto = true;
-                                asaka++;
-                                if (asaka > 50)
+                                draw_count++;
+                                if (draw_count > 50)
                                 {
                                     suuauto = false; saisetei = false;
-                                    saisetei_check1++;
+                                    saisetei_count++;
                                     break;
                                 }
                                 do
@@ -1278,25 +1277,25 @@ namespace FlashAnzanKyogi {
                                     for (int i = 1; i < 10; i++) { if (suuzi[i]) { suuzi_update_check = false; break; } }//使える数が残っているか
                                     if (suuzi_update_check) { for (int i = 0; i < 10; i++) { suuzi[i] = true; } }//使える数がなければ全て戻す
                                     //　最上位は０を出さない
-                                    if (ketaN3 == ketasu[kuti] || Level == 7 || Level == 6 || Level == 5)
+                                    if (keta == ketasu[kuti] || Level == 7 || Level == 6 || Level == 5)
                                     {
-                                        saisetei_check2 = rd3.Next(1, 10);
+                                        kouho_suuzi = rd3.Next(1, 10);
                                     }
-                                    else { saisetei_check2 = rd3.Next(0, 10); }
-                                } while (!suuzi[saisetei_check2]);
+                                    else { kouho_suuzi = rd3.Next(0, 10); }
+                                } while (!suuzi[kouho_suuzi]);
 
                                 //分類に当てはまらなかったのでやり直し
                                 if (!genzan[kuti])
                                 {
-                                    suuauto = hantei(kuti, ketaN3, saisetei_check2);
+                                    suuauto = hantei(kuti, keta, kouho_suuzi);
                                 }
                                 else if (genzan[kuti])
                                 {
-                                    suuauto = mainasuhantei(kuti, ketaN3, saisetei_check2);
+                                    suuauto = mainasuhantei(kuti, keta, kouho_suuzi);
                                 }
 
                                 //作った数字が全部を合わせた時に繰り上がりが起こらないかチェック
-                                if (suuauto && kuriagari == 0 && kuriagari_check(kuti, ketaN3, saisetei_check2))
+                                if (suuauto && kuriagari == 0 && kuriagari_check(kuti, keta, kouho_suuzi))
                                 {
                                     // With kuriagari 0, a digit that would carry is rejected at
                                     // once. kuriagari 2 is checked on the whole question further
@@ -1310,51 +1309,51 @@ namespace FlashAnzanKyogi {
                                     // A digit must differ from the same place in the previous row
                                     // and from the place above in this row. The units digit is
                                     // also compared with the row's top digit.
-                                    if (sakusei_suuzi[kuti - 1, ketaN3] == saisetei_check2) { suuauto = false; }
+                                    if (sakusei_suuzi[kuti - 1, keta] == kouho_suuzi) { suuauto = false; }
                                 }
-                                if (ketaN3 != ketasu[kuti])
+                                if (keta != ketasu[kuti])
                                 {
-                                    if (sakusei_suuzi[kuti, ketaN3 + 1] == saisetei_check2) { suuauto = false; }
+                                    if (sakusei_suuzi[kuti, keta + 1] == kouho_suuzi) { suuauto = false; }
                                 }
-                                if (ketaN3 == 1)
+                                if (keta == 1)
                                 {
-                                    if (sakusei_suuzi[kuti, ketasu[kuti]] == saisetei_check2) { suuauto = false; }
+                                    if (sakusei_suuzi[kuti, ketasu[kuti]] == kouho_suuzi) { suuauto = false; }
                                 }
 
-                                if (suuauto) { suuzi[saisetei_check2] = false; }  //ここまで条件を満たしたら点灯
+                                if (suuauto) { suuzi[kouho_suuzi] = false; }  //ここまで条件を満たしたら点灯
 
                             } while (!suuauto);
-                            sakusei_suuzi[kuti, ketaN3] = saisetei_check2;
+                            sakusei_suuzi[kuti, keta] = kouho_suuzi;
                             // This also removes a candidate kept after 50 failed draws, which was
                             // never marked.
-                            suuzi[saisetei_check2] = false;  //これでその数を消す　グレー
+                            suuzi[kouho_suuzi] = false;  //これでその数を消す　グレー
                         }
-                        int total2 = totyu_kotae; //この番号の計算途中経過に足していく
+                        int kuti_total = totyu_kotae; //この番号の計算途中経過に足していく
                         for (int i = 1; i <= ketasu[kuti]; i++)
                         {
                             if (!genzan[kuti])
                             {
-                                total2 = total2 + sakusei_suuzi[kuti, i] * (int)Math.Pow(10, i - 1);
+                                kuti_total = kuti_total + sakusei_suuzi[kuti, i] * (int)Math.Pow(10, i - 1);
                             }
                             else if (genzan[kuti])
                             {
-                                total2 = total2 - sakusei_suuzi[kuti, i] * (int)Math.Pow(10, i - 1);
+                                kuti_total = kuti_total - sakusei_suuzi[kuti, i] * (int)Math.Pow(10, i - 1);
                             }
                         }
                         // A negative running total after this row makes the row retry, so no
                         // prefix of the question goes below zero.
-                        if (total2 < 0)
+                        if (kuti_total < 0)
                         {
                             saisetei = false;  //マイナスは除いているので除外処理をする
                         }
-                        if (saisetei_check1 >= 30)
+                        if (saisetei_count >= 30)
                         {
-                            check3 = false;
+                            mondai_ok = false;
                             break;
                         }
 
                     } while (!saisetei);
-                    if (check3)
+                    if (mondai_ok)
                     {
                         for (int i = 1; i <= ketasu[kuti]; i++)//演算の結果を途中経過に足していく
                         {
@@ -1368,11 +1367,11 @@ namespace FlashAnzanKyogi {
                             }
                         }
                     }
-                    else if (!check3) { break; }//「生成しなおす可能性」を「入力し直し」に
+                    else if (!mondai_ok) { break; }//「生成しなおす可能性」を「入力し直し」に
 
                 }
 
-                if (check3)
+                if (mondai_ok)
                 {
                     // Level 7 zeroes the units digit of two of rows 1 to 3. Level 6 zeroes one of
                     // rows 1 to 3, and Level 5 one of rows 1 to 4. Those digits were drawn from 1
@@ -1382,10 +1381,10 @@ namespace FlashAnzanKyogi {
                     if (Level == 7)
                     {
                         System.Random rd5 = new System.Random();
-                        int abc = rd5.Next(1, 4);  //乱数の宣言
+                        int random_kuti = rd5.Next(1, 4);  //乱数の宣言
                         for (int kuti = 1; kuti <= 3; kuti++)
                         {
-                            if (kuti != abc)
+                            if (kuti != random_kuti)
                             {
                                 sakusei_suuzi[kuti, 1] = 0;
                             }
@@ -1394,20 +1393,20 @@ namespace FlashAnzanKyogi {
                     else if (Level == 6)
                     {
                         System.Random rd5 = new System.Random();
-                        int abc = rd5.Next(1, 4);  //乱数の宣言
-                        sakusei_suuzi[abc, 1] = 0;
+                        int random_kuti = rd5.Next(1, 4);  //乱数の宣言
+                        sakusei_suuzi[random_kuti, 1] = 0;
                     }
                     else if (Level == 5)
                     {
                         System.Random rd5 = new System.Random();  //乱数の宣言
-                        int abc = rd5.Next(1, 5);
-                        sakusei_suuzi[abc, 1] = 0;
+                        int random_kuti = rd5.Next(1, 5);
+                        sakusei_suuzi[random_kuti, 1] = 0;
                     }
                 }
 
 
 
-                if (check3)
+                if (mondai_ok)
                 {
                     // The counts are rebuilt from the final digits, so this must follow any edits
                     // to sakusei_suuzi that the category rules should cover.
@@ -1417,7 +1416,7 @@ namespace FlashAnzanKyogi {
 
 
 
-                if (check3)
+                if (mondai_ok)
                 {
                     //色々な必須条件があるのでそれに基づいて処理
                     if (Level > 10 && Level < 20)  //通常練習帳＋基本レベル
@@ -1428,7 +1427,7 @@ namespace FlashAnzanKyogi {
                             if (kasan_bunrui_count[i] > 1)
                             {
                                 //変な所が複数回こらないように調整する
-                                check3 = false;
+                                mondai_ok = false;
                             }
                         }
                     }
@@ -1440,7 +1439,7 @@ namespace FlashAnzanKyogi {
                             // Levels 9 and 10 need exactly one category 46 in a marked question,
                             // and Level 8 accepts one or two. Unmarked questions have no limit
                             // here.
-                            if (kasan_bunrui_count[46] != 1) { check3 = false; }
+                            if (kasan_bunrui_count[46] != 1) { mondai_ok = false; }
                         }
                     }
                     else if (Level == 8)
@@ -1448,8 +1447,8 @@ namespace FlashAnzanKyogi {
                         //特設乱列繰り上がり練習レベル
                         if (bunrui46_7_10[mondai_bangou])
                         {
-                            if (kasan_bunrui_count[46] > 2) { check3 = false; }
-                            if (kasan_bunrui_count[46] == 0) { check3 = false; }
+                            if (kasan_bunrui_count[46] > 2) { mondai_ok = false; }
+                            if (kasan_bunrui_count[46] == 0) { mondai_ok = false; }
                         }
 
                     }
@@ -1458,7 +1457,7 @@ namespace FlashAnzanKyogi {
 
 
 
-                if (check3)
+                if (mondai_ok)
                 {
                     for (int i = 0; i <= 9; i++)
                     {
@@ -1482,14 +1481,14 @@ namespace FlashAnzanKyogi {
                         }
                     }
 
-                    if (check3)
+                    if (mondai_ok)
                     {
                         // Levels below 4 and above 20 need at least one 0 digit somewhere.
                         if (Level < 4 || Level > 20)
                         {
                             if (count_suuzi[0] == 0)
                             {
-                                check3 = false;
+                                mondai_ok = false;
                             }
                         }
                     }
@@ -1498,7 +1497,7 @@ namespace FlashAnzanKyogi {
 
 
                 //数からランダムで一つ変更する
-                if (check3)
+                if (mondai_ok)
                 {
                     //変更可能な数にフラグ
                     for (int i = 0; i <= 9; i++)
@@ -1515,7 +1514,7 @@ namespace FlashAnzanKyogi {
 
                         // Makes one or two replacements on the units place of a middle row.
                         // Next(2, kutisu) gives 2 to kutisu - 1, or 2 when kutisu is 2, so rows
-                        // a - 1 and a + 1 exist. The new digit must differ from the old one and
+                        // kuti - 1 and kuti + 1 exist. The new digit must differ from the old one and
                         // its neighbours, the old one must not be 0, and each replacement blocks
                         // its digit for the next. If all those units are 0, the question is made
                         // again.
@@ -1524,32 +1523,32 @@ namespace FlashAnzanKyogi {
                         int tansaku = rd3.Next(1, 3);
                         for (int i = 1; i <= tansaku; i++)
                         {
-                            saisetei_check2 = 0;
-                            int a = 0;
-                            int b = 1;
-                            if (Middle_Places_All_Zero(1)) { check3 = false; break; }
+                            kouho_suuzi = 0;
+                            int kuti = 0;
+                            int gyo = 1;
+                            if (Middle_Places_All_Zero(1)) { mondai_ok = false; break; }
 
                             do
                             {
                                 rd3 = new Random();
-                                saisetei_check2 = rd3.Next(0, 10);
-                                a = rd3.Next(2, kutisu);
+                                kouho_suuzi = rd3.Next(0, 10);
+                                kuti = rd3.Next(2, kutisu);
 
                             } while (
-                                (sakusei_suuzi[a, b] == saisetei_check2)
+                                (sakusei_suuzi[kuti, gyo] == kouho_suuzi)
                                 ||
-                                (change_suuzi_check[saisetei_check2] == false)
+                                (change_suuzi_check[kouho_suuzi] == false)
                                 ||
-                                (sakusei_suuzi[a + 1, b] == saisetei_check2)
+                                (sakusei_suuzi[kuti + 1, gyo] == kouho_suuzi)
                                 ||
-                                (sakusei_suuzi[a - 1, b] == saisetei_check2)
+                                (sakusei_suuzi[kuti - 1, gyo] == kouho_suuzi)
                                 ||
-                                (sakusei_suuzi[a, b + 1] == saisetei_check2)
+                                (sakusei_suuzi[kuti, gyo + 1] == kouho_suuzi)
                                 ||
-                                (sakusei_suuzi[a, b] == 0)//0が来ている所は除く
+                                (sakusei_suuzi[kuti, gyo] == 0)//0が来ている所は除く
                                );
-                            change_suuzi_check[saisetei_check2] = false;
-                            sakusei_suuzi[a, b] = saisetei_check2;
+                            change_suuzi_check[kouho_suuzi] = false;
+                            sakusei_suuzi[kuti, gyo] = kouho_suuzi;
                         }
                     }
                     if (Level > 20)
@@ -1558,15 +1557,15 @@ namespace FlashAnzanKyogi {
                         int tansaku = rd3.Next(1, 3);
                         for (int i = 1; i <= tansaku; i++)
                         {
-                            saisetei_check2 = 0;
+                            kouho_suuzi = 0;
                             int kuti = 0;
                             int gyo = 0;
-                            if (Middle_Places_All_Zero(1)) { check3 = false; break; }
+                            if (Middle_Places_All_Zero(1)) { mondai_ok = false; break; }
 
                             do
                             {
                                 rd3 = new Random();
-                                saisetei_check2 = rd3.Next(0, 10);
+                                kouho_suuzi = rd3.Next(0, 10);
                                 kuti = rd3.Next(2, kutisu);
                                 // Next(1, 2) always returns 1, so only the units place is
                                 // replaced. The new digit must also differ from the hundreds digit
@@ -1574,22 +1573,22 @@ namespace FlashAnzanKyogi {
                                 gyo = rd3.Next(1, 2);
 
                             } while (
-                                (sakusei_suuzi[kuti, gyo] == saisetei_check2)
+                                (sakusei_suuzi[kuti, gyo] == kouho_suuzi)
                                 ||
-                                (change_suuzi_check[saisetei_check2] == false)
+                                (change_suuzi_check[kouho_suuzi] == false)
                                 ||
-                                (sakusei_suuzi[kuti + 1, gyo] == saisetei_check2)
+                                (sakusei_suuzi[kuti + 1, gyo] == kouho_suuzi)
                                 ||
-                                (sakusei_suuzi[kuti - 1, gyo] == saisetei_check2)
+                                (sakusei_suuzi[kuti - 1, gyo] == kouho_suuzi)
                                 ||
-                                (sakusei_suuzi[kuti, gyo + 1] == saisetei_check2)
+                                (sakusei_suuzi[kuti, gyo + 1] == kouho_suuzi)
                                 ||
-                                (sakusei_suuzi[kuti, gyo] == 0 || sakusei_suuzi[kuti, gyo + 1] == saisetei_check2)
+                                (sakusei_suuzi[kuti, gyo] == 0 || sakusei_suuzi[kuti, gyo + 1] == kouho_suuzi)
                                 ||
-                                (sakusei_suuzi[kuti, 3] == saisetei_check2)
+                                (sakusei_suuzi[kuti, 3] == kouho_suuzi)
                                );
-                            change_suuzi_check[saisetei_check2] = false;
-                            sakusei_suuzi[kuti, gyo] = saisetei_check2;
+                            change_suuzi_check[kouho_suuzi] = false;
+                            sakusei_suuzi[kuti, gyo] = kouho_suuzi;
                         }
 
                     }
@@ -1598,10 +1597,10 @@ namespace FlashAnzanKyogi {
 
 
                 //もし繰り上がり問題の時は
-                if (check3)
+                if (mondai_ok)
                 {
                     //繰り上がりを含む問題の時
-                    if (kuriagari == 2 && kuriagarimondai[mondai_bangou] && check3)
+                    if (kuriagari == 2 && kuriagarimondai[mondai_bangou] && mondai_ok)
                     {
                         bool kuriagari_seityou = false;//繰り上がりを見つけたかどうかのbool値
                         // In this check, row 1 starts from a zero total with its lower places
@@ -1621,10 +1620,10 @@ namespace FlashAnzanKyogi {
                             }
                             if (kuriagari_seityou) { break; }
                         }
-                        if (!kuriagari_seityou) { check3 = false; }  //繰り上がり必要と出て　生成数に繰り上がりない
+                        if (!kuriagari_seityou) { mondai_ok = false; }  //繰り上がり必要と出て　生成数に繰り上がりない
                     }
                         //繰り上がりを含まない問題の時
-                    else if (kuriagari == 2 && !kuriagarimondai[mondai_bangou] && check3)
+                    else if (kuriagari == 2 && !kuriagarimondai[mondai_bangou] && mondai_ok)
                     {
                         for (int kuti = 2; kuti <= kutisu; kuti++)
                         {
@@ -1632,14 +1631,14 @@ namespace FlashAnzanKyogi {
                             {
                                 if (kuriagari_check(kuti, gyo, sakusei_suuzi[kuti, gyo]))
                                 {
-                                    check3 = false;
+                                    mondai_ok = false;
                                     break;
                                 }
                             }
-                            if (!check3) { break; }//繰り上がりが不要と出て
+                            if (!mondai_ok) { break; }//繰り上がりが不要と出て
                         }
                     }
-                    else if (kuriagari == 0 && check3)
+                    else if (kuriagari == 0 && mondai_ok)
                     {
                         for (int kuti = 2; kuti <= kutisu; kuti++)
                         {
@@ -1647,11 +1646,11 @@ namespace FlashAnzanKyogi {
                             {
                                 if (kuriagari_check(kuti, gyo, sakusei_suuzi[kuti, gyo]))
                                 {
-                                    check3 = false;
+                                    mondai_ok = false;
                                     break;
                                 }
                             }
-                            if (!check3) { break; }
+                            if (!mondai_ok) { break; }
                         }
                     }
                 }
@@ -1666,32 +1665,32 @@ namespace FlashAnzanKyogi {
                 //
                 if (Level != 7 && Level != 6 && Level != 5)
                 {
-                    for (int a2 = 1; a2 <= (kutisu - 1); a2++)
+                    for (int kuti = 1; kuti <= (kutisu - 1); kuti++)
                     {
                         //1桁のチェック
-                        if (ketasu[a2] == 1)
+                        if (ketasu[kuti] == 1)
                         {
-                            if (sakusei_suuzi[a2, 1] != sakusei_suuzi[a2 + 1, 1])
+                            if (sakusei_suuzi[kuti, 1] != sakusei_suuzi[kuti + 1, 1])
                             {
                                 continue;
                             }
-                            check3 = false;
+                            mondai_ok = false;
                             break;
                         }
                         //複数桁のチェック
-                        for (int a4 = ketasu[a2]; a4 >= 1; a4--)
+                        for (int gyo = ketasu[kuti]; gyo >= 1; gyo--)
                         {
-                            if (sakusei_suuzi[a2, a4] == sakusei_suuzi[a2 + 1, a4])
+                            if (sakusei_suuzi[kuti, gyo] == sakusei_suuzi[kuti + 1, gyo])
                             {
-                                check3 = false;
+                                mondai_ok = false;
                                 break;
                             }
-                            if (a4 != 1)
+                            if (gyo != 1)
                             {
                                 //横列重複チェック
-                                if (sakusei_suuzi[a2, a4] == sakusei_suuzi[a2, a4 - 1])
+                                if (sakusei_suuzi[kuti, gyo] == sakusei_suuzi[kuti, gyo - 1])
                                 {
-                                    check3 = false;
+                                    mondai_ok = false;
                                     break;
                                 }
                             }
@@ -1701,7 +1700,7 @@ namespace FlashAnzanKyogi {
 
 
 
-            } while (!check3);//終了
+            } while (!mondai_ok);//終了
         } 
 
         //履歴ファイル保存
@@ -1794,9 +1793,9 @@ namespace FlashAnzanKyogi {
             {
                 Settei_Reset();
 
-                check3 = true;
+                mondai_ok = true;
 
-                int saisetei_check2 = 0;
+                int kouho_suuzi = 0;
                 System.Random rd3 = new System.Random();  //乱数用
 
                 for (int kuti = 1; kuti <= kutisu; kuti++)
@@ -1814,17 +1813,17 @@ namespace FlashAnzanKyogi {
                             sakusei_suuzi[kuti, i] = 0;//初期化
                         }
 
-                        for (int ketaN3 = ketasu[kuti]; ketaN3 >= 1; ketaN3--)//上の桁から
+                        for (int keta = ketasu[kuti]; keta >= 1; keta--)//上の桁から
                         {
                             // As in Not_Limit, a digit gets 50 draws, since the digits left in the
                             // pool may all clash with a neighbour. After that the row is retried.
-                            int asaka = 0;//無限ループを防止の為のやつ
+                            int draw_count = 0;//無限ループを防止の為のやつ
                             bool suuauto = true;
                             do
                             {
                                 suuauto = true;
-                                asaka++;
-                                if (asaka > 50)
+                                draw_count++;
+                                if (draw_count > 50)
                                 {
                                     suuauto = false; saisetei = false;
                                     break;
@@ -1835,42 +1834,42 @@ namespace FlashAnzanKyogi {
                                     for (int i = 1; i < 10; i++) { if (suuzi[i]) { suuzi_update_check = false; break; } }//使える数が残っているか
                                     if (suuzi_update_check) { for (int i = 0; i < 10; i++) { suuzi[i] = true; } }//使える数がなければ全て戻す
                                     //　最上位は０を出さない
-                                    if (ketaN3 == ketasu[kuti] || Level == 7 || Level == 6 || Level == 5)
+                                    if (keta == ketasu[kuti] || Level == 7 || Level == 6 || Level == 5)
                                     {
-                                        saisetei_check2 = rd3.Next(1, 10);
+                                        kouho_suuzi = rd3.Next(1, 10);
                                     }
-                                    else { saisetei_check2 = rd3.Next(0, 10); }
-                                } while (!suuzi[saisetei_check2]);
+                                    else { kouho_suuzi = rd3.Next(0, 10); }
+                                } while (!suuzi[kouho_suuzi]);
 
                                 //横列の数が重複しないように調整
                                 if (kuti > 1)
                                 {
-                                    if (sakusei_suuzi[kuti - 1, ketaN3] == saisetei_check2) { suuauto = false; }
+                                    if (sakusei_suuzi[kuti - 1, keta] == kouho_suuzi) { suuauto = false; }
                                 }
-                                if (ketaN3 != ketasu[kuti])
+                                if (keta != ketasu[kuti])
                                 {
-                                    if (sakusei_suuzi[kuti, ketaN3 + 1] == saisetei_check2) { suuauto = false; }
+                                    if (sakusei_suuzi[kuti, keta + 1] == kouho_suuzi) { suuauto = false; }
                                 }
-                                if (ketaN3 == 1)
+                                if (keta == 1)
                                 {
-                                    if (sakusei_suuzi[kuti, ketasu[kuti]] == saisetei_check2) { suuauto = false; }
+                                    if (sakusei_suuzi[kuti, ketasu[kuti]] == kouho_suuzi) { suuauto = false; }
                                 }
                                 if (suuauto)
                                 {
-                                    suuzi[saisetei_check2] = false;  //ここまで条件を満たしたら点灯
+                                    suuzi[kouho_suuzi] = false;  //ここまで条件を満たしたら点灯
                                 }
                             } while (!suuauto);
 
-                            sakusei_suuzi[kuti, ketaN3] = saisetei_check2;  //生成した数に保存
-                            suuzi[saisetei_check2] = false;  //これでその数を消す　グレー
+                            sakusei_suuzi[kuti, keta] = kouho_suuzi;  //生成した数に保存
+                            suuzi[kouho_suuzi] = false;  //これでその数を消す　グレー
                         }
                     } while (!saisetei);
 
-                    if (!check3) { break; }
+                    if (!mondai_ok) { break; }
                 }
 
                 //各列の数を数える　重複チェック
-                if (check3)
+                if (mondai_ok)
                 {
                     for (int i = 0; i <= 9; i++)
                     {
@@ -1892,19 +1891,19 @@ namespace FlashAnzanKyogi {
                         }
                     }
 
-                    if (check3)
+                    if (mondai_ok)
                     {
                         // With more than 2 places in row 1 and more than 5 rows, at least one 0 is
                         // required.
                         if (ketasu[1] > 2 && kutisu > 5)
                         {
-                            if (count_suuzi[0] == 0) { check3 = false; }
+                            if (count_suuzi[0] == 0) { mondai_ok = false; }
                         }
                     }
                 }
 
                 //数からランダムで変更する
-                if (check3)
+                if (mondai_ok)
                 {
                     // With 2 places in row 1 and more than 9 rows, one or two units digits of
                     // middle rows are replaced under the neighbour rules.
@@ -1913,29 +1912,29 @@ namespace FlashAnzanKyogi {
                         int tansaku = rd3.Next(1, 3);
                         for (int i = 1; i <= tansaku; i++)
                         {
-                            saisetei_check2 = 0;
+                            kouho_suuzi = 0;
                             int kuti = 0;
                             int gyo = 1;
 
                             do
                             {
-                                saisetei_check2 = rd3.Next(0, 10);
+                                kouho_suuzi = rd3.Next(0, 10);
                                 kuti = rd3.Next(2, kutisu);
                             } while (
-                                (sakusei_suuzi[kuti, gyo] == saisetei_check2)
+                                (sakusei_suuzi[kuti, gyo] == kouho_suuzi)
                                 ||
-                                (change_suuzi_check[saisetei_check2] == false)
+                                (change_suuzi_check[kouho_suuzi] == false)
                                 ||
-                                (sakusei_suuzi[kuti + 1, gyo] == saisetei_check2)
+                                (sakusei_suuzi[kuti + 1, gyo] == kouho_suuzi)
                                 ||
-                                (sakusei_suuzi[kuti - 1, gyo] == saisetei_check2)
+                                (sakusei_suuzi[kuti - 1, gyo] == kouho_suuzi)
                                 ||
-                                (sakusei_suuzi[kuti, gyo + 1] == saisetei_check2)
+                                (sakusei_suuzi[kuti, gyo + 1] == kouho_suuzi)
                                 ||
                                 (sakusei_suuzi[kuti, gyo] == 0)
                                );
-                            change_suuzi_check[saisetei_check2] = false;
-                            sakusei_suuzi[kuti, gyo] = saisetei_check2;
+                            change_suuzi_check[kouho_suuzi] = false;
+                            sakusei_suuzi[kuti, gyo] = kouho_suuzi;
                         }
                     }
                     // With more than 2 places in row 1 and more than 2 rows, one or two units or
@@ -1947,33 +1946,33 @@ namespace FlashAnzanKyogi {
                         int tansaku = rd3.Next(1, 3);
                         for (int i = 1; i <= tansaku; i++)
                         {
-                            saisetei_check2 = 0;
+                            kouho_suuzi = 0;
                             int kuti = 0;
                             int gyo = 0;
-                            if (Middle_Places_All_Zero(2)) { check3 = false; break; }
+                            if (Middle_Places_All_Zero(2)) { mondai_ok = false; break; }
 
                             do
                             {
-                                saisetei_check2 = rd3.Next(0, 10);
+                                kouho_suuzi = rd3.Next(0, 10);
                                 kuti = rd3.Next(2, kutisu);
                                 gyo = rd3.Next(1, 3);
                             } while (
-                                (sakusei_suuzi[kuti, gyo] == saisetei_check2)
+                                (sakusei_suuzi[kuti, gyo] == kouho_suuzi)
                                 ||
-                                (change_suuzi_check[saisetei_check2] == false)
+                                (change_suuzi_check[kouho_suuzi] == false)
                                 ||
-                                (sakusei_suuzi[kuti + 1, gyo] == saisetei_check2)
+                                (sakusei_suuzi[kuti + 1, gyo] == kouho_suuzi)
                                 ||
-                                (sakusei_suuzi[kuti - 1, gyo] == saisetei_check2)
+                                (sakusei_suuzi[kuti - 1, gyo] == kouho_suuzi)
                                 ||
-                                (sakusei_suuzi[kuti, gyo + 1] == saisetei_check2)
+                                (sakusei_suuzi[kuti, gyo + 1] == kouho_suuzi)
                                 ||
-                                (sakusei_suuzi[kuti, gyo] == 0 || sakusei_suuzi[kuti, gyo + 1] == saisetei_check2)
+                                (sakusei_suuzi[kuti, gyo] == 0 || sakusei_suuzi[kuti, gyo + 1] == kouho_suuzi)
                                 ||
-                                (sakusei_suuzi[kuti, 3] == saisetei_check2)
+                                (sakusei_suuzi[kuti, 3] == kouho_suuzi)
                                );
-                            change_suuzi_check[saisetei_check2] = false;
-                            sakusei_suuzi[kuti, gyo] = saisetei_check2;
+                            change_suuzi_check[kouho_suuzi] = false;
+                            sakusei_suuzi[kuti, gyo] = kouho_suuzi;
                         }
                     }
                 }
@@ -1988,28 +1987,28 @@ namespace FlashAnzanKyogi {
                         {
                             continue;
                         }
-                        check3 = false;
+                        mondai_ok = false;
                         break;
                     }
                     for (int gyo = ketasu[kuti]; gyo >= 1; gyo--)
                     {
                         if (sakusei_suuzi[kuti, gyo] == sakusei_suuzi[kuti + 1, gyo])
                         {
-                            check3 = false;
+                            mondai_ok = false;
                             break;
                         }
                         if (gyo != 1)
                         {
                             if (sakusei_suuzi[kuti, gyo] == sakusei_suuzi[kuti, gyo - 1])
                             {
-                                check3 = false;
+                                mondai_ok = false;
                                 break;
                             }
                         }
                     }
                 }
 
-            } while (!check3);
+            } while (!mondai_ok);
         }
     }
 
