@@ -270,18 +270,18 @@ namespace FlashAnzanKyogi
                 FlashWindow.Instance.Setdiplay_answer_count(0);
                 label_count.Text = (QuestionManager.Instance.Display_Count + 1).ToString();
             }
-            string filePath = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\フラッシュ暗算ソフト";
-            if (!Directory.Exists(filePath))
+            string settingDirPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\フラッシュ暗算ソフト";
+            if (!Directory.Exists(settingDirPath))
             {
-                Directory.CreateDirectory(filePath);
+                Directory.CreateDirectory(settingDirPath);
             }
-            string filePath2 = filePath + "\\setting_Competiton.ini";
+            string settingFilePath = settingDirPath + "\\setting_Competiton.ini";
             string name = "";
             string name2 = "";
             //ファイルが存在しているなら、FileStreamのインスタンスを生成(ファイルが存在しているときのみ生成できる)
-            if (File.Exists(filePath2))
+            if (File.Exists(settingFilePath))
             {
-                StreamReader r = new StreamReader(filePath2);
+                StreamReader r = new StreamReader(settingFilePath);
                 while (r.Peek() != -1)
                 {
                     string lineStr = r.ReadLine();
@@ -985,8 +985,8 @@ namespace FlashAnzanKyogi
         {
             string name = ((System.Windows.Controls.Label)sender).Name.Replace("num_", "");
             System.Windows.Controls.ComboBox c = this.FindName("combo_" + name) as System.Windows.Controls.ComboBox;
-            System.Windows.Controls.TextBox text1 = this.FindName("kuti_" + name) as System.Windows.Controls.TextBox;
-            System.Windows.Controls.TextBox text2 = this.FindName("keta_" + name) as System.Windows.Controls.TextBox;
+            System.Windows.Controls.TextBox text1 = this.FindName("keta_" + name) as System.Windows.Controls.TextBox;
+            System.Windows.Controls.TextBox text2 = this.FindName("kuti_" + name) as System.Windows.Controls.TextBox;
             System.Windows.Controls.TextBox text3 = this.FindName("time_" + name) as System.Windows.Controls.TextBox;
             if (c.Visibility == Visibility.Visible)
             {
@@ -1006,158 +1006,158 @@ namespace FlashAnzanKyogi
 
         private void set_level(int level_num, int mondai_num)
         {
-            int i1 = 0;
-            int i2 = 0;
-            int i3 = 0;
+            int keta = 0;
+            int kuti = 0;
+            int time = 0;
             string text = "";
             // level_num is the grade box index, in list_level order: 1 = 10級 through 10 = 1級, then
-            // 11 = 初段 through 20 = 十段. i1, i2 and i3 are digits, terms and seconds. Any other
+            // 11 = 初段 through 20 = 十段. keta, kuti and time are digits, terms and seconds. Any other
             // index leaves 0, 0, 0 and an empty name.
             if (level_num == 1)
             {
-                i1 = 1;
-                i2 = 4;
-                i3 = 4;
+                keta = 1;
+                kuti = 4;
+                time = 4;
                 text = "10級";
             }
             else if (level_num == 2)
             {
-                i1 = 1;
-                i2 = 5;
-                i3 = 5;
+                keta = 1;
+                kuti = 5;
+                time = 5;
                 text = "9級";
             }
             else if (level_num == 3)
             {
-                i1 = 1;
-                i2 = 6;
-                i3 = 6;
+                keta = 1;
+                kuti = 6;
+                time = 6;
                 text = "8級";
             }
             else if (level_num == 4)
             {
-                i1 = 2;
-                i2 = 3;
-                i3 = 3;
+                keta = 2;
+                kuti = 3;
+                time = 3;
                 text = "7級";
             }
             else if (level_num == 5)
             {
-                i1 = 2;
-                i2 = 3;
-                i3 = 3;
+                keta = 2;
+                kuti = 3;
+                time = 3;
                 text = "6級";
             }
             else if (level_num == 6)
             {
-                i1 = 2;
-                i2 = 4;
-                i3 = 4;
+                keta = 2;
+                kuti = 4;
+                time = 4;
                 text = "5級";
             }
             else if (level_num == 7)
             {
-                i1 = 2;
-                i2 = 5;
-                i3 = 5;
+                keta = 2;
+                kuti = 5;
+                time = 5;
                 text = "4級";
             }
             else if (level_num == 8)
             {
-                i1 = 2;
-                i2 = 6;
-                i3 = 5;
+                keta = 2;
+                kuti = 6;
+                time = 5;
                 text = "3級";
             }
             else if (level_num == 9)
             {
-                i1 = 2;
-                i2 = 8;
-                i3 = 7;
+                keta = 2;
+                kuti = 8;
+                time = 7;
                 text = "2級";
             }
             else if (level_num == 10)
             {
-                i1 = 2;
-                i2 = 10;
-                i3 = 8;
+                keta = 2;
+                kuti = 10;
+                time = 8;
                 text = "1級";
             }
             else if (level_num == 11)
             {
-                i1 = 3;
-                i2 = 4;
-                i3 = 4;
+                keta = 3;
+                kuti = 4;
+                time = 4;
                 text = "初段";
             }
             else if (level_num == 12)
             {
-                i1 = 3;
-                i2 = 5;
-                i3 = 4;
+                keta = 3;
+                kuti = 5;
+                time = 4;
                 text = "弐段";
             }
             else if (level_num == 13)
             {
-                i1 = 3;
-                i2 = 6;
-                i3 = 4;
+                keta = 3;
+                kuti = 6;
+                time = 4;
                 text = "参段";
             }
             else if (level_num == 14)
             {
-                i1 = 3;
-                i2 = 7;
-                i3 = 4;
+                keta = 3;
+                kuti = 7;
+                time = 4;
                 text = "四段";
             }
             else if (level_num == 15)
             {
-                i1 = 3;
-                i2 = 8;
-                i3 = 4;
+                keta = 3;
+                kuti = 8;
+                time = 4;
                 text = "五段";
             }
             else if (level_num == 16)
             {
-                i1 = 3;
-                i2 = 9;
-                i3 = 4;
+                keta = 3;
+                kuti = 9;
+                time = 4;
                 text = "六段";
             }
             else if (level_num == 17)
             {
-                i1 = 3;
-                i2 = 10;
-                i3 = 4;
+                keta = 3;
+                kuti = 10;
+                time = 4;
                 text = "七段";
             }
             else if (level_num == 18)
             {
-                i1 = 3;
-                i2 = 12;
-                i3 = 4;
+                keta = 3;
+                kuti = 12;
+                time = 4;
                 text = "八段";
             }
             else if (level_num == 19)
             {
-                i1 = 3;
-                i2 = 15;
-                i3 = 4;
+                keta = 3;
+                kuti = 15;
+                time = 4;
                 text = "九段";
             }
             else if (level_num == 20)
             {
-                i1 = 3;
-                i2 = 15;
-                i3 = 3;
+                keta = 3;
+                kuti = 15;
+                time = 3;
                 text = "十段";
             }
             // Column 5 holds the grade name that button_start_Click matches to choose DoQuestion's
             // arguments. Typed rows put "0" there instead.
-            QuestionManager.Instance.mondai_setting_use[mondai_num, 1] = i1.ToString();
-            QuestionManager.Instance.mondai_setting_use[mondai_num, 2] = i2.ToString();
-            QuestionManager.Instance.mondai_setting_use[mondai_num, 3] = i3.ToString();
+            QuestionManager.Instance.mondai_setting_use[mondai_num, 1] = keta.ToString();
+            QuestionManager.Instance.mondai_setting_use[mondai_num, 2] = kuti.ToString();
+            QuestionManager.Instance.mondai_setting_use[mondai_num, 3] = time.ToString();
             QuestionManager.Instance.mondai_setting_use[mondai_num, 5] = text;
         }
 
@@ -1167,137 +1167,135 @@ namespace FlashAnzanKyogi
         /// </summary>
         private void set_level_save(int level_num, int mondai_num)
         {
-            int i1 = 0;
-            int i2 = 0;
-            int i3 = 0;
+            int keta = 0;
+            int kuti = 0;
+            int time = 0;
             if (level_num == 1)
             {
-                i1 = 1;
-                i2 = 4;
-                i3 = 4;
+                keta = 1;
+                kuti = 4;
+                time = 4;
             }
             else if (level_num == 2)
             {
-                i1 = 1;
-                i2 = 5;
-                i3 = 5;
+                keta = 1;
+                kuti = 5;
+                time = 5;
             }
             else if (level_num == 3)
             {
-                i1 = 1;
-                i2 = 6;
-                i3 = 6;
+                keta = 1;
+                kuti = 6;
+                time = 6;
             }
             else if (level_num == 4)
             {
-                i1 = 2;
-                i2 = 3;
-                i3 = 3;
+                keta = 2;
+                kuti = 3;
+                time = 3;
             }
             else if (level_num == 5)
             {
-                i1 = 2;
-                i2 = 3;
-                i3 = 3;
+                keta = 2;
+                kuti = 3;
+                time = 3;
             }
             else if (level_num == 6)
             {
-                i1 = 2;
-                i2 = 4;
-                i3 = 4;
+                keta = 2;
+                kuti = 4;
+                time = 4;
             }
             else if (level_num == 7)
             {
-                i1 = 2;
-                i2 = 5;
-                i3 = 5;
+                keta = 2;
+                kuti = 5;
+                time = 5;
             }
             else if (level_num == 8)
             {
-                i1 = 2;
-                i2 = 6;
-                i3 = 5;
+                keta = 2;
+                kuti = 6;
+                time = 5;
             }
             else if (level_num == 9)
             {
-                i1 = 2;
-                i2 = 8;
-                i3 = 7;
+                keta = 2;
+                kuti = 8;
+                time = 7;
             }
             else if (level_num == 10)
             {
-                i1 = 2;
-                i2 = 10;
-                i3 = 8;
+                keta = 2;
+                kuti = 10;
+                time = 8;
             }
             else if (level_num == 11)
             {
-                i1 = 3;
-                i2 = 4;
-                i3 = 4;
+                keta = 3;
+                kuti = 4;
+                time = 4;
             }
             else if (level_num == 12)
             {
-                i1 = 3;
-                i2 = 5;
-                i3 = 4;
+                keta = 3;
+                kuti = 5;
+                time = 4;
             }
             else if (level_num == 13)
             {
-                i1 = 3;
-                i2 = 6;
-                i3 = 4;
+                keta = 3;
+                kuti = 6;
+                time = 4;
             }
             else if (level_num == 14)
             {
-                i1 = 3;
-                i2 = 7;
-                i3 = 4;
+                keta = 3;
+                kuti = 7;
+                time = 4;
             }
             else if (level_num == 15)
             {
-                i1 = 3;
-                i2 = 8;
-                i3 = 4;
+                keta = 3;
+                kuti = 8;
+                time = 4;
             }
             else if (level_num == 16)
             {
-                i1 = 3;
-                i2 = 9;
-                i3 = 4;
+                keta = 3;
+                kuti = 9;
+                time = 4;
             }
             else if (level_num == 17)
             {
-                i1 = 3;
-                i2 = 10;
-                i3 = 4;
+                keta = 3;
+                kuti = 10;
+                time = 4;
             }
             else if (level_num == 18)
             {
-                i1 = 3;
-                i2 = 12;
-                i3 = 4;
+                keta = 3;
+                kuti = 12;
+                time = 4;
             }
             else if (level_num == 19)
             {
-                i1 = 3;
-                i2 = 15;
-                i3 = 4;
+                keta = 3;
+                kuti = 15;
+                time = 4;
             }
             else if (level_num == 20)
             {
-                i1 = 3;
-                i2 = 15;
-                i3 = 3;
+                keta = 3;
+                kuti = 15;
+                time = 3;
             }
-            // text2 is the digits (keta) box and text1 the terms (kuti) box, the reverse of what
-            // the numbering suggests.
-            System.Windows.Controls.TextBox text2 = this.FindName("keta_" + mondai_num) as System.Windows.Controls.TextBox;
-            System.Windows.Controls.TextBox text1 = this.FindName("kuti_" + mondai_num) as System.Windows.Controls.TextBox;
+            System.Windows.Controls.TextBox text1 = this.FindName("keta_" + mondai_num) as System.Windows.Controls.TextBox;
+            System.Windows.Controls.TextBox text2 = this.FindName("kuti_" + mondai_num) as System.Windows.Controls.TextBox;
             System.Windows.Controls.TextBox text3 = this.FindName("time_" + mondai_num) as System.Windows.Controls.TextBox;
-            text2.Text = i1.ToString();
-            text1.Text = i2.ToString();
-            text3.Text = i3.ToString();
+            text1.Text = keta.ToString();
+            text2.Text = kuti.ToString();
+            text3.Text = time.ToString();
         }
 
         /// <summary>
@@ -1323,18 +1321,18 @@ namespace FlashAnzanKyogi
             System.Windows.FrameworkElement element = FocusManager.GetFocusedElement(this) as System.Windows.FrameworkElement;
             if (element == null)
                 return;
-            if(element.Name.ToString().Contains("keta"))
+            if(element.Name.Contains("keta"))
             {
-                ((System.Windows.Controls.TextBox)this.FindName(element.Name.ToString().Replace("keta", "kuti"))).Focus();
+                ((System.Windows.Controls.TextBox)this.FindName(element.Name.Replace("keta", "kuti"))).Focus();
             } 
-            else if (element.Name.ToString().Contains("kuti"))
+            else if (element.Name.Contains("kuti"))
             {
-                ((System.Windows.Controls.TextBox)this.FindName(element.Name.ToString().Replace("kuti", "time"))).Focus();
+                ((System.Windows.Controls.TextBox)this.FindName(element.Name.Replace("kuti", "time"))).Focus();
             }
-            else if (element.Name.ToString().Contains("time"))
+            else if (element.Name.Contains("time"))
             {
                 // The row number is taken from the name, e.g. "time_12" gives 12.
-                int num = Int32.Parse(element.Name.ToString().Replace("time_", ""));
+                int num = Int32.Parse(element.Name.Replace("time_", ""));
                 if (num == 30) num = 1;
                 else num++;
                 ((System.Windows.Controls.TextBox)this.FindName("keta_" + num)).Focus();
